@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Linq;
 using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace OutlookUnload
@@ -158,10 +159,10 @@ namespace OutlookUnload
             int Result;
             try
             {
-                // The foreach casts every item to MailItem, so a non-mail item, or any failure
-                // reading a property or running the procedure, ends the loop for the rest of this
-                // folder and jumps to the catch.
-                foreach (Outlook.MailItem Item in MailItems)
+                // Only mail items are sent; reports, meeting requests and other items are passed
+                // over. Any failure reading a property or running the procedure ends the loop for
+                // the rest of this folder and jumps to the catch.
+                foreach (Outlook.MailItem Item in MailItems.OfType<Outlook.MailItem>())
                 {
                     // Every parameter is overwritten for each item, so no value from the previous
                     // message is kept.

@@ -99,10 +99,20 @@ namespace Microsoft.Office.Interop.Outlook
 
         public int Count => files.Length;
 
+        /// <summary>An item whose MessageClass starts with "REPORT." is a delivery report, not a MailItem.</summary>
         public IEnumerator GetEnumerator()
         {
-            foreach (string file in files) yield return new MailItem(file);
+            foreach (string file in files)
+            {
+                MailItem item = new MailItem(file);
+                yield return item.MessageClass.StartsWith("REPORT.", StringComparison.Ordinal) ? new ReportItem() : (object)item;
+            }
         }
+    }
+
+    /// <summary>A delivery report; OutlookUnload reads nothing of it.</summary>
+    public class ReportItem
+    {
     }
 
     /// <summary>Stands for Attachments, ItemProperties, Links, Recipients and UserProperties.</summary>
