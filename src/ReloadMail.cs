@@ -112,7 +112,7 @@ namespace OutlookUnload
             Outlook.ItemsClass MailItems;
             Outlook.FoldersClass Folders;
             Outlook.NameSpace oNS;
-            Outlook.MAPIFolder InboxFolder;
+            Outlook.MAPIFolder StoreFolder;
             Outlook.Application oApp = new Outlook.Application();
             Console.WriteLine(" - Start.");
             oNS = oApp.GetNamespace("MAPI");
@@ -120,14 +120,14 @@ namespace OutlookUnload
             // Folder collections in the Outlook object model are indexed from 1, so this takes the
             // first store in the MAPI namespace; only its direct subfolders are read, not deeper
             // ones.
-            InboxFolder = oNS.Folders[1];
-            Folders = (Outlook.FoldersClass)InboxFolder.Folders;
+            StoreFolder = oNS.Folders[1];
+            Folders = (Outlook.FoldersClass)StoreFolder.Folders;
             // GetFirst here begins the folder enumeration that the following GetNext calls
             // continue.
             FolderNames.Add(Folders.GetFirst().Name);
             // Runs Count - 1 more times because GetFirst already took the first subfolder; with 3
             // subfolders this adds 2 more names, giving indexes 0 to 2.
-            for (i = 1; i <= InboxFolder.Folders.Count - 1; i++)
+            for (i = 1; i <= StoreFolder.Folders.Count - 1; i++)
             {
                 FolderNames.Add(Folders.GetNext().Name);
             }
@@ -136,7 +136,7 @@ namespace OutlookUnload
             // Walks the same Folders collection a second time, restarting with GetFirst, so
             // FolderNames[i] lines up with the i-th GetNext result only while the subfolder order
             // is the same in both walks.
-            for (i = 1; i <= InboxFolder.Folders.Count - 1; i++)
+            for (i = 1; i <= StoreFolder.Folders.Count - 1; i++)
             {
                 MailItems = (Outlook.ItemsClass)Folders.GetNext().Items;
                 GetMailItems(MailItems, FolderNames[i]);
