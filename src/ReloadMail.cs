@@ -13,7 +13,7 @@ namespace OutlookUnload
         /// One connection and one command are shared by every folder and message; parameters are
         /// declared once in Main and only their values are replaced per item.
         /// </summary>
-        private static SqlConnection CN = new SqlConnection(My.MySettingsProperty.Settings.SQL.ToString());
+        private static SqlConnection CN = new SqlConnection(My.MySettingsProperty.Settings.SQL);
         /// <summary>
         /// The command text is the stored procedure name; CommandType is set in Main before any
         /// call runs.
