@@ -248,7 +248,7 @@ namespace OutlookUnload
                     Result = Convert.ToInt32(CMD.ExecuteScalar());
                     // Counts only items whose procedure call returned, so the number printed on
                     // failure excludes the item that failed.
-                    i = checked(i + 1);
+                    i++;
                     if (Result > 0) Console.WriteLine("NEW :" + FolderName + " : " + Item.EntryID);
                 }
             }
